@@ -22,6 +22,9 @@ namespace AddUpdateScript
 
         static void Main(string[] args)
         {
+            if (args.Length > 0)
+                CONNECTION_STRING = args[0];
+
             try
             {
                 LogProvider.SetConsoleAppender("WARN");

@@ -5,7 +5,8 @@
 set -e
 cd "$(dirname "$0")"
 [ -x /usr/lib/postgresql/15/bin/postgres ] || { apt-get update && apt-get install -y postgresql-15; }
-pg_ctlcluster 15 main status >/dev/null || pg_ctlcluster 15 main start
+# Started here, or still starting or stopping when this runs: wait until it takes connections.
+for i in $(seq 60); do pg_isready -q && break; pg_ctlcluster 15 main start 2>/dev/null || sleep 1; done
 sql() { runuser -u postgres -- psql -q -v ON_ERROR_STOP=1 "$@"; }
 sql -c "ALTER USER postgres PASSWORD 'postgres'" -c "DROP DATABASE IF EXISTS safari WITH (FORCE)" -c "CREATE DATABASE safari"
 sql -d safari < schema.sql
